@@ -1,0 +1,8 @@
+namespace Syvato.Client.Outlook.EmailRegistration
+{
+    public class EmailRegistrationProfile
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}

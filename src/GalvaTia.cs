@@ -1502,7 +1502,7 @@ namespace GalvaTia
             { }
             finally
             {
-                if (explorersObj != null)
+                if (explorersObj != null && Marshal.IsComObject(explorersObj))
                     Marshal.ReleaseComObject(explorersObj);
             }
         }
@@ -1642,7 +1642,7 @@ namespace GalvaTia
             }
             finally
             {
-                if (inspector != null)
+                if (inspector != null && Marshal.IsComObject(inspector))
                 {
                     Marshal.ReleaseComObject(inspector);
                 }
@@ -1674,7 +1674,7 @@ namespace GalvaTia
             }
             finally
             {
-                if (inspector != null)
+                if (inspector != null && Marshal.IsComObject(inspector))
                 {
                     Marshal.ReleaseComObject(inspector);
                 }
@@ -2047,19 +2047,19 @@ namespace GalvaTia
             }
             finally
             {
-                if (syvatoItemIdOutlookProperty != null)
+                if (syvatoItemIdOutlookProperty != null && Marshal.IsComObject(syvatoItemIdOutlookProperty))
                     Marshal.ReleaseComObject(syvatoItemIdOutlookProperty);
 
-                if (syncWithSyvatoProperty != null)
+                if (syncWithSyvatoProperty != null && Marshal.IsComObject(syncWithSyvatoProperty))
                     Marshal.ReleaseComObject(syncWithSyvatoProperty);
 
-                if (outlookItems != null)
+                if (outlookItems != null && Marshal.IsComObject(outlookItems))
                     Marshal.ReleaseComObject(outlookItems);
 
-                if (folder != null)
+                if (folder != null && Marshal.IsComObject(folder))
                     Marshal.ReleaseComObject(folder);
 
-                if (nSpace != null)
+                if (nSpace != null && Marshal.IsComObject(nSpace))
                     Marshal.ReleaseComObject(nSpace);
             }
         }

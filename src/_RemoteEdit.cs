@@ -127,7 +127,7 @@ namespace Syvato.Client.Outlook
             else
             {
                 //   URL construction
-                string url = s.Server;
+                string url = s.ServerUrl;
 
                 if (!string.IsNullOrEmpty(url) && itemTypeId > 0 && itemId > 0 && processId > 0)
                 {
@@ -141,7 +141,7 @@ namespace Syvato.Client.Outlook
         public static string ComposeURL(int item_id, int itemType)
         {
             ApplicationSettings s = GlobalVariables.Settings;
-            string url = s.Server + "?type=" + itemType +  "&itm=" + item_id;
+            string url = s.ServerUrl + "?type=" + itemType +  "&itm=" + item_id;
             return url;
         }
         #endregion Public Methods

@@ -11,7 +11,7 @@ namespace GalvaTia
     using System.Collections.Generic;
     using System.Data;
     using System.IO;
-    using Outlook = Microsoft.Office.Interop.Outlook;
+    using Outlook = global::Outlook;
     public class Task
     {
         #region Outlook Task to Syvato

@@ -4,7 +4,7 @@ namespace GalvaTia
     using System;
     using AddinExpress.MSO;
     using AddinExpress.Outlook;
-    using Outlook = Microsoft.Office.Interop.Outlook;
+    using Outlook = global::Outlook;
 
     /// <summary>
     /// Handling Outlook Events; fires when task events occur in Outlook

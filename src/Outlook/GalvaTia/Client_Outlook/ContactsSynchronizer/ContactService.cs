@@ -257,8 +257,8 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
                         ContactItem oContactInstance = (ContactItem)contactInstance;
 
                         UserProperty syncWithSyvato = oContactInstance.UserProperties.Find("SyncWithSyvato", true);
-                        UserProperty syvatoClientId = oContactInstance.UserProperties.Find("SyvatoClientID", true);
-                        UserProperty syvatoContactId = oContactInstance.UserProperties.Find("SyvatoContactID", true);
+                        UserProperty syvatoClientId = oContactInstance.UserProperties.Find("SyvatoClientId", true);
+                        UserProperty syvatoContactId = oContactInstance.UserProperties.Find("SyvatoContactId", true);
 
                         //Previously marked as sync with syvato through new outlook
                         if (syncWithSyvato != null && syvatoClientId == null && syvatoContactId == null)

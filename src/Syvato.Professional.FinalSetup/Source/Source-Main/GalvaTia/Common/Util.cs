@@ -189,7 +189,7 @@ namespace Syvato.Client.Outlook.Utilities
                             }
                             finally
                             {
-                                if (currentFolder != null)
+                                if (currentFolder != null && System.Runtime.InteropServices.Marshal.IsComObject(currentFolder))
                                 {
                                     System.Runtime.InteropServices.Marshal.ReleaseComObject(currentFolder);
                                     currentFolder = null;
@@ -201,7 +201,7 @@ namespace Syvato.Client.Outlook.Utilities
             }
             finally
             {
-                if (explorer != null)
+                if (explorer != null && System.Runtime.InteropServices.Marshal.IsComObject(explorer))
                 {
 
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(explorer);

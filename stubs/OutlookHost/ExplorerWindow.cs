@@ -18,8 +18,9 @@ namespace OutlookHost
         readonly Outlook.Application app;
         readonly ADXAddinModule module;
         readonly Outlook.Explorer explorer;
+        readonly Outlook.MAPIFolder deletedItems;
         readonly ListBox folders = new ListBox { Dock = DockStyle.Left, Width = 160, IntegralHeight = false };
-        readonly ToolStrip ribbon = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+        readonly ToolStrip ribbon = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, ShowItemToolTips = false };
         readonly ListView list = new ListView
         {
             Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, MultiSelect = true, HideSelection = false
@@ -37,7 +38,7 @@ namespace OutlookHost
             Text = "Outlook — GalvaTia host";
             Size = new Size(1300, 820);
 
-            var tools = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+            var tools = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, ShowItemToolTips = false };
             tools.Items.Add(new ToolStripButton("New", null, (s, e) => NewItem()));
             tools.Items.Add(new ToolStripButton("Open", null, (s, e) => OpenSelected()));
             tools.Items.Add(new ToolStripButton("Delete", null, (s, e) => DeleteSelected()));
@@ -53,6 +54,7 @@ namespace OutlookHost
             Load += (s, e) => split.SplitterDistance = split.Height * 55 / 100;
 
             var ns = app.GetNamespace("MAPI");
+            deletedItems = ns.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderDeletedItems);
             foreach (var id in new[] { Outlook.OlDefaultFolders.olFolderInbox, Outlook.OlDefaultFolders.olFolderCalendar,
                 Outlook.OlDefaultFolders.olFolderContacts, Outlook.OlDefaultFolders.olFolderTasks,
                 Outlook.OlDefaultFolders.olFolderDeletedItems })
@@ -85,8 +87,9 @@ namespace OutlookHost
             if (explorer.CurrentFolder != folder)
                 explorer.CurrentFolder = folder;
             list.Columns.Clear();
-            foreach (string header in OlItem.Headers(folder.DefaultItemType))
-                list.Columns.Add(header, header == "Subject" ? 360 : 180);
+            // Deleted Items holds every kind of item: it shows what they all have.
+            foreach (string header in folder == deletedItems ? new[] { "Type", "Subject", "Date" } : OlItem.Headers(folder.DefaultItemType))
+                list.Columns.Add(header, header == "Subject" ? 300 : 150);
             FillList();
             SyncSelection();
             BuildRibbon(folder);
@@ -103,13 +106,14 @@ namespace OutlookHost
         {
             var selected = SelectedItems();
             Outlook.Items items = explorer.CurrentFolder.Items;
+            Func<object, string[]> row = explorer.CurrentFolder == deletedItems ? OlItem.Summary : (Func<object, string[]>)OlItem.Row;
             filling = true;
             list.BeginUpdate();
             list.Items.Clear();
             for (int i = 1; i <= items.Count; i++)
             {
                 object item = items.Item(i);
-                list.Items.Add(new ListViewItem(OlItem.Row(item)) { Tag = item, Selected = selected.Contains(item) });
+                list.Items.Add(new ListViewItem(row(item)) { Tag = item, Selected = selected.Contains(item) });
             }
             list.EndUpdate();
             filling = false;

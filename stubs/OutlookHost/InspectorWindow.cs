@@ -15,7 +15,7 @@ namespace OutlookHost
     {
         public readonly object Item;
         readonly Outlook.Inspector inspector;
-        readonly PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false };
+        readonly PropertyGrid grid = new PropertyGrid { Dock = DockStyle.Fill, ToolbarVisible = false, HelpVisible = false };
         readonly ListBox attachments = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
         readonly List<KeyValuePair<CheckBox, ADXRibbonCheckBox>> checkBoxes = new List<KeyValuePair<CheckBox, ADXRibbonCheckBox>>();
 
@@ -42,8 +42,9 @@ namespace OutlookHost
             Item = inspector.CurrentItem;
             Text = OlItem.Title(Item);
             Size = new Size(640, 640);
+            StartPosition = FormStartPosition.CenterScreen;
 
-            var tools = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+            var tools = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, ShowItemToolTips = false };
             tools.Items.Add(new ToolStripButton("Save", null, (s, e) => { OlItem.Save(Item); Text = OlItem.Title(Item); grid.Refresh(); }));
 
             var ribbon = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true, BackColor = Color.FromArgb(223, 233, 245), Padding = new Padding(4) };
@@ -160,21 +161,24 @@ namespace OutlookHost
             Outlook.MailItem m => new[] { m.SenderName, m.Subject, Date(m.ReceivedTime), m.Attachments.Count == 0 ? "" : m.Attachments.Count.ToString() },
             Outlook.AppointmentItem a => new[] { a.Subject, a.Location, Date(a.Start), Date(a.End) },
             Outlook.ContactItem c => new[] { c.FullName, c.Email1Address, c.BusinessTelephoneNumber, c.BusinessAddressCity },
-            Outlook.TaskItem t => new[] { t.Subject, t.Status.ToString(), Date(t.DueDate), t.Importance.ToString() },
+            Outlook.TaskItem t => new[] { t.Subject, t.Status.ToString().Replace("olTask", ""), Date(t.DueDate), t.Importance.ToString().Replace("olImportance", "") },
             _ => new[] { item.ToString(), "", "", "" },
         };
 
         // Outlook's "no date" is 4501-01-01.
         static string Date(DateTime d) => d.Year >= 4501 ? "None" : d.ToString("g");
 
-        public static string Title(object item) => item switch
+        // Kind, subject and date of any item (the Deleted Items view and window titles).
+        public static string[] Summary(object item) => item switch
         {
-            Outlook.MailItem m => (m.Subject ?? "") + " - Message",
-            Outlook.AppointmentItem a => (a.Subject ?? "") + " - Appointment",
-            Outlook.ContactItem c => (c.FullName ?? "") + " - Contact",
-            Outlook.TaskItem t => (t.Subject ?? "") + " - Task",
-            _ => item.ToString(),
+            Outlook.MailItem m => new[] { "Message", m.Subject, Date(m.ReceivedTime) },
+            Outlook.AppointmentItem a => new[] { "Appointment", a.Subject, Date(a.Start) },
+            Outlook.ContactItem c => new[] { "Contact", c.FullName, "" },
+            Outlook.TaskItem t => new[] { "Task", t.Subject, Date(t.DueDate) },
+            _ => new[] { item.GetType().Name, "", "" },
         };
+
+        public static string Title(object item) => Summary(item)[1] + " - " + Summary(item)[0];
 
         public static Outlook.Attachments Attachments(object item) => item switch
         {

@@ -29,13 +29,9 @@ namespace GalvaTia.Tests
         public readonly AddinModule Module;
         public readonly List<string> Messages = new List<string>();
         public DialogResult Answer = DialogResult.OK;
-        public Func<Form, bool> OnDialog;
+        public Action<Form> OnDialog;
+        private bool dialogPending;
         private readonly System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 50 };
-
-        static AddinSession()
-        {
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "galvatia-tests-registry"));
-        }
 
         public AddinSession(bool withSettings = true, string password = "syvato")
         {
@@ -89,18 +85,31 @@ namespace GalvaTia.Tests
 
         private void CloseDialogs(object sender, EventArgs e)
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
+            if (form == null)
             {
-                if (!form.Modal || !form.Visible)
-                {
-                    continue;
-                }
-                if (OnDialog != null && OnDialog(form))
-                {
-                    continue;
-                }
+                return;
+            }
+            if (OnDialog == null || form.GetType().DeclaringType == typeof(MessageBox))
+            {
                 Messages.Add(string.Join(" ", AllTexts(form)));
                 form.DialogResult = Answer;
+            }
+            else if (!dialogPending)
+            {
+                // The test acts on its dialog after this tick, so that message boxes it raises are answered too.
+                dialogPending = true;
+                form.BeginInvoke(new Action(() =>
+                {
+                    try
+                    {
+                        OnDialog(form);
+                    }
+                    finally
+                    {
+                        dialogPending = false;
+                    }
+                }));
             }
         }
 

@@ -123,10 +123,6 @@ namespace GalvaTia.Tests
                 int dialogs = 0;
                 s.OnDialog = form =>
                 {
-                    if (form.Name != "OutlookContactsNew")
-                    {
-                        return false;
-                    }
                     dialogs++;
                     DataGridView grid = Find<DataGridView>(form);
                     Assert.Equal(2, grid.Rows.Count);
@@ -138,7 +134,6 @@ namespace GalvaTia.Tests
                         }
                     }
                     form.Controls.OfType<Button>().Single(b => b.Text == "OK").PerformClick();
-                    return true;
                 };
 
                 s.ClickMenu("TabContacts", "Sünkroniseeri", "Kontaktid");

@@ -22,6 +22,8 @@ namespace OutlookHost
             System.Windows.Forms.Application.EnableVisualStyles();
             // Outlook's events are posted to this context and delivered by the message loop.
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // Outlook reports an add-in's unhandled exception and carries on.
+            System.Windows.Forms.Application.ThreadException += (sender, e) => Console.Error.WriteLine(e.Exception);
 
             string seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed-mailbox.xml");
             var outlook = Outlook.Application.Load(File.Exists(path) ? path : seed);

@@ -178,14 +178,6 @@ namespace GalvaTia.Tests
             Pump();
         }
 
-        public static string RegistryValue(string name)
-        {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SettingsKey))
-            {
-                return key == null ? null : (string)key.GetValue(name);
-            }
-        }
-
         public void Dispose()
         {
             closer.Stop();

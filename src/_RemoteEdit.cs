@@ -141,6 +141,11 @@ namespace Syvato.Client.Outlook
         public static string ComposeURL(int item_id, int itemType)
         {
             ApplicationSettings s = GlobalVariables.Settings;
+            if (s == null)
+            {
+                GlobalVariables.HandleMissingSettings();
+                return string.Empty;
+            }
             string url = s.ServerUrl + "?type=" + itemType +  "&itm=" + item_id;
             return url;
         }

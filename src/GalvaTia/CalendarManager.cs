@@ -552,7 +552,7 @@ namespace GalvaTia
                 int times = row["times"].ToIntSafe(0);
                 DateTime tillDate = row["till_date"].ToDateTimeSafe(DateTime.MinValue);
 
-                if (times > 0 || tillDate > oAppointment.Start)
+                if (times > 0 || tillDate > startDate)
                 {
                     //Recur every n days
                     if (dayInterval > 0)
@@ -566,7 +566,7 @@ namespace GalvaTia
                         recurrenceInfo.StartTime = startDate;
                         recurrenceInfo.EndTime = endDate;
 
-                        if (tillDate > oAppointment.Start)
+                        if (times <= 0)
                         {
                             //Recur till date specified
                             recurrenceInfo.PatternEndDate = tillDate;
@@ -615,7 +615,7 @@ namespace GalvaTia
                                     break;
                             }
 
-                            if (tillDate > oAppointment.Start)
+                            if (times <= 0)
                             {
                                 //Recur till date specified
                                 recurrenceInfo.PatternEndDate = tillDate;
@@ -641,7 +641,7 @@ namespace GalvaTia
                             recurrenceInfo.EndTime = endDate;
                             recurrenceInfo.DayOfMonth = monthDay;
 
-                            if (tillDate > oAppointment.Start)
+                            if (times <= 0)
                             {
                                 //Recur till date specified
                                 recurrenceInfo.PatternEndDate = tillDate;
@@ -662,13 +662,13 @@ namespace GalvaTia
 
                             //It needs to be reocurring
                             recurrenceInfo.RecurrenceType = Outlook.OlRecurrenceType.olRecursYearly;
-                            recurrenceInfo.Interval = yearInterval;
+                            recurrenceInfo.Interval = yearInterval * 12; // Outlook counts a yearly interval in months
                             recurrenceInfo.StartTime = startDate;
                             recurrenceInfo.EndTime = endDate;
                             recurrenceInfo.MonthOfYear = month;
                             recurrenceInfo.DayOfMonth = monthDay;
 
-                            if (tillDate > oAppointment.Start)
+                            if (times <= 0)
                             {
                                 //Recur till date specified
                                 recurrenceInfo.PatternEndDate = tillDate;

@@ -66,9 +66,7 @@ namespace GalvaTia.Tests
             DataRow row = table.Rows.Add(day, week, month, year, weekday, monthday, monthOfYear, times, tillDate ?? DBNull.Value);
 
             Outlook.AppointmentItem appointment = (Outlook.AppointmentItem)new Outlook.Application().CreateItem(Outlook.OlItemType.olAppointmentItem);
-            DateTime start = new DateTime(2026, 12, 10, 10, 0, 0);
-            appointment.Start = start;
-            appointment.End = start.AddHours(1);
+            DateTime start = new DateTime(2025, 12, 10, 10, 0, 0);
             Calendar.SetCalendarRecurrance(row, ref appointment, start, start.AddHours(1));
             return appointment;
         }
@@ -86,6 +84,11 @@ namespace GalvaTia.Tests
             Assert.Equal(Outlook.OlDaysOfWeek.olFriday, weekly.DayOfWeekMask);
             Assert.Equal(new DateTime(2027, 3, 31), weekly.PatternEndDate);
 
+            Outlook.AppointmentItem pastTillDate = FromSyvato(1, 0, 0, 0, 0, 0, 0, 0, new DateTime(2025, 12, 19));
+            Assert.True(pastTillDate.IsRecurring);
+            Assert.Equal(new DateTime(2025, 12, 19), pastTillDate.GetRecurrencePattern().PatternEndDate);
+            Assert.Equal(4, FromSyvato(0, 1, 0, 0, 2, 0, 0, 4, new DateTime(2027, 3, 31)).GetRecurrencePattern().Occurrences);
+
             Outlook.RecurrencePattern monthly = FromSyvato(0, 0, 1, 0, 0, 15, 0, 3, null).GetRecurrencePattern();
             Assert.Equal(Outlook.OlRecurrenceType.olRecursMonthly, monthly.RecurrenceType);
             Assert.Equal(15, monthly.DayOfMonth);
@@ -93,6 +96,7 @@ namespace GalvaTia.Tests
 
             Outlook.RecurrencePattern yearly = FromSyvato(0, 0, 0, 1, 0, 24, 12, 2, null).GetRecurrencePattern();
             Assert.Equal(Outlook.OlRecurrenceType.olRecursYearly, yearly.RecurrenceType);
+            Assert.Equal(12, yearly.Interval);
             Assert.Equal(12, yearly.MonthOfYear);
             Assert.Equal(24, yearly.DayOfMonth);
 
@@ -121,12 +125,13 @@ namespace GalvaTia.Tests
             Assert.Equal(1, weekly.WeekInterval);
             Assert.Equal(4, weekly.WeekDay);
             Assert.Equal(new DateTime(2027, 1, 28), weekly.RepeatUntil);
+            Assert.Equal(1, ToSyvato(Outlook.OlRecurrenceType.olRecursWeekly, p => p.DayOfWeekMask = Outlook.OlDaysOfWeek.olMonday | Outlook.OlDaysOfWeek.olWednesday).WeekDay);
 
             SyvatoCalendarEvent monthly = ToSyvato(Outlook.OlRecurrenceType.olRecursMonthly, p => { p.Interval = 2; p.DayOfMonth = 10; });
             Assert.Equal(2, monthly.MonthInterval);
             Assert.Equal(10, monthly.MonthDay);
 
-            SyvatoCalendarEvent yearly = ToSyvato(Outlook.OlRecurrenceType.olRecursYearly, p => { p.Interval = 1; p.DayOfMonth = 10; p.MonthOfYear = 12; });
+            SyvatoCalendarEvent yearly = ToSyvato(Outlook.OlRecurrenceType.olRecursYearly, p => { p.Interval = 12; p.DayOfMonth = 10; p.MonthOfYear = 12; });
             Assert.Equal(1, yearly.YearInterval);
             Assert.Equal(12, yearly.Month);
             Assert.Equal(0, yearly.WeekInterval);

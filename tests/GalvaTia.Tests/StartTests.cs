@@ -47,6 +47,13 @@ namespace GalvaTia.Tests
                 Assert.Contains(s.Messages, m => m.Contains("GalvaTia seaded puuduvad"));
                 Assert.NotNull(ApplicationSettings.GetSettings());
                 Assert.NotNull(GlobalVariables.Settings);
+
+                AddinSession.ClearSettings();
+                GlobalVariables.Settings = null;
+                GlobalVariables.ConfigActive = false;
+                s.Messages.Clear();
+                Assert.Equal(string.Empty, RemoteEdit.ComposeURL(501, 3));
+                Assert.Contains(s.Messages, m => m.Contains("GalvaTia seaded puuduvad"));
             }
         }
 

@@ -35,7 +35,8 @@ namespace Syvato.Client.Outlook.CalendarSynchronizer
                 else if (recurrencePattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursWeekly)
                 {
                     calendarEvent.WeekInterval = recurrencePattern.Interval;
-                    switch (recurrencePattern.DayOfWeekMask)
+                    // Syvato keeps one weekday: of several days in the mask, the first (from Sunday) is taken
+                    switch (recurrencePattern.DayOfWeekMask & (Outlook.OlDaysOfWeek)(-(int)recurrencePattern.DayOfWeekMask))
                     {
                         case Outlook.OlDaysOfWeek.olMonday:
                             calendarEvent.WeekDay = 1;
@@ -67,7 +68,7 @@ namespace Syvato.Client.Outlook.CalendarSynchronizer
                 }
                 else if(recurrencePattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursYearly)
                 {
-                    calendarEvent.YearInterval = recurrencePattern.Interval;
+                    calendarEvent.YearInterval = recurrencePattern.Interval / 12; // Outlook counts a yearly interval in months
                     calendarEvent.MonthDay = recurrencePattern.DayOfMonth;
                     calendarEvent.Month = recurrencePattern.MonthOfYear;
                 }

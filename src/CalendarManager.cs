@@ -67,10 +67,10 @@ namespace GalvaTia
             {
                 //Check if the appoinment is syncronized
                 Outlook.UserProperty syncWithSyvatoProperty = appoinmentItem.UserProperties.Find("SyncWithSyvato", true);
-                Outlook.UserProperty syvatoContactIdProperty = appoinmentItem.UserProperties.Find("SyvatoItemId", true);
+                Outlook.UserProperty syvatoIdProperty = appoinmentItem.UserProperties.Find("SyvatoItemId", true);
                 Outlook.UserProperty syncSessionIdProperty = appoinmentItem.UserProperties.Find("SyncSessionId", true);
                 //If already synced
-                if (syncWithSyvatoProperty != null && syvatoContactIdProperty != null)
+                if (syncWithSyvatoProperty != null && syvatoIdProperty != null)
                 {
                     bool sync = false;
 
@@ -99,7 +99,7 @@ namespace GalvaTia
                         //Convert to Syvato
                         Syvato.Client.Outlook.OutlookService.Calendar syvatoCalendarEvent = Syvato.Client.Outlook.CalendarSynchronizer.Calendar.OutlookAppointmentToSyvatoCalendarEvent(appoinmentItem);
                         //Set the Syvato Id
-                        syvatoCalendarEvent.Id = syvatoContactIdProperty.Value.ToIntSafe(0);
+                        syvatoCalendarEvent.Id = syvatoIdProperty.Value.ToIntSafe(0);
 
                         if (syvatoCalendarEvent.Id > 0)
                         {
@@ -546,7 +546,7 @@ namespace GalvaTia
             if (dayInterval > 0 || weekInterval > 0 || monthInterval > 0 || yearInterval > 0)
             {
                 //Possibility of having a valid recurrence
-                int weekNo = row["weekday"].ToIntSafe(0);
+                int weekDay = row["weekday"].ToIntSafe(0);
                 int monthDay = row["monthday"].ToIntSafe(0);
                 int month = row["month"].ToIntSafe(0);
                 int times = row["times"].ToIntSafe(0);
@@ -580,7 +580,7 @@ namespace GalvaTia
                     //Recur every n weeks
                     else if (weekInterval > 0)
                     {
-                        if (weekNo >= 1 && weekNo <= 7)
+                        if (weekDay >= 1 && weekDay <= 7)
                         {
                             Outlook.RecurrencePattern recurrenceInfo = oAppointment.GetRecurrencePattern();
 
@@ -590,7 +590,7 @@ namespace GalvaTia
                             recurrenceInfo.StartTime = startDate;
                             recurrenceInfo.EndTime = endDate;
 
-                            switch (weekNo)
+                            switch (weekDay)
                             {
                                 case 1:
                                     recurrenceInfo.DayOfWeekMask = Outlook.OlDaysOfWeek.olMonday;

@@ -267,7 +267,7 @@ namespace GalvaTia
             // 
             this.adxRbnChkSyncTaskSyvato.Id = "adxRibbonCheckBox_33b2025dbbe94b4882bf979254f1062e";
             this.adxRbnChkSyncTaskSyvato.Ribbons = AddinExpress.MSO.ADXRibbons.msrOutlookTask;
-            this.adxRbnChkSyncTaskSyvato.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.adxRbnChkSyncTaskSyvato_OnClick_1);
+            this.adxRbnChkSyncTaskSyvato.OnClick += new AddinExpress.MSO.ADXRibbonOnAction_EventHandler(this.adxRbnChkSyncTaskSyvato_OnClick);
             // 
             // adxSyvatoFormsManager
             //             
@@ -1142,7 +1142,7 @@ namespace GalvaTia
 
                 Outlook._Explorer activeExplorer = OutlookApp.ActiveExplorer();
                 string registrationResult;
-                string previousMailInConversationId = string.Empty;
+                string senderEmail = string.Empty;
                 // Refresh ids in case user enabled more profiles
                 EmailProfilesForRegistration = EmailRegistrationService.GetProfilesForRegistration();
 
@@ -1166,9 +1166,9 @@ namespace GalvaTia
                         if (processEmail)
                         {                            
                             Outlook.MailItem repliedMail = mailItem.Reply();                            
-                            previousMailInConversationId = repliedMail.Recipients.Item(1).Address;                            
+                            senderEmail = repliedMail.Recipients.Item(1).Address;                            
                             int ItemId = EmailRegistrationService.ProcessEmail(profileId, false, mailItem.Subject,
-                                mailItem.HTMLBody, mailItem.Body, mailItem.To, mailItem.CC, mailItem.BCC, previousMailInConversationId);
+                                mailItem.HTMLBody, mailItem.Body, mailItem.To, mailItem.CC, mailItem.BCC, senderEmail);
                             if (ItemId > 0)
                             {
                                 for (int j = 1; j <= mailItem.Attachments.Count; j++)
@@ -1374,7 +1374,7 @@ namespace GalvaTia
                             if (selection != null && selection.Count == 1)
                             {
                                 Outlook.MailItem oMailItem = selection.Item(1) as Outlook.MailItem;
-                                CommandBarsObj = (object)Explr.CommandBars;
+                                CommandBarsObj = Explr.CommandBars;
 
                                 Office.CommandBar cmdBarContext = FindCommandBarObj("Context Menu") as Office.CommandBar;
                                 try
@@ -1706,7 +1706,7 @@ namespace GalvaTia
             {
                 string syncSessionId = System.DateTime.Now.Ticks.ToString();
 
-                GetCalendarItemsFormSyvato(syncSessionId);
+                GetCalendarItemsFromSyvato(syncSessionId);
                 SendOutLookAppoinmentToSyvato(syncSessionId);
 
                 // Update sync time
@@ -1723,7 +1723,7 @@ namespace GalvaTia
         /// Gets the calendar items from Syvato and Saves
         /// it to Outlook.
         /// </summary>
-        private void GetCalendarItemsFormSyvato(string syncSessionId)
+        private void GetCalendarItemsFromSyvato(string syncSessionId)
         {
 
             DataSet syvatoAppoinmentSet = CalendarService.GetCalendarItemsForOutLookSyncronization(
@@ -1889,7 +1889,7 @@ namespace GalvaTia
 
                 string syncSessionId = System.DateTime.Now.Ticks.ToString();
 
-                GetTasksFormSyvato(syncSessionId);
+                GetTasksFromSyvato(syncSessionId);
                 SendOutlookTasksToSyvato(syncSessionId);
                 // Update sync time
                 GlobalVariables.Settings.OutlookLastTaskSync = System.DateTime.Now;
@@ -1905,7 +1905,7 @@ namespace GalvaTia
         /// Gets the tasks form Syvato and Saves
         /// it to Outlook.
         /// </summary>
-        private void GetTasksFormSyvato(string syncSessionId)
+        private void GetTasksFromSyvato(string syncSessionId)
         {
             System.Data.DataSet syvatoTaskSet = TaskService.GetTaskForOutLookSyncronization(GlobalVariables.Settings.OutlookLastTaskSync);
 
@@ -2064,7 +2064,7 @@ namespace GalvaTia
             }
         }
 
-        private void adxRbnChkSyncTaskSyvato_OnClick_1(object sender, AddinExpress.MSO.IRibbonControl control, bool pressed)
+        private void adxRbnChkSyncTaskSyvato_OnClick(object sender, AddinExpress.MSO.IRibbonControl control, bool pressed)
         {
             try
             {
@@ -2271,14 +2271,9 @@ namespace GalvaTia
 
                 if (outlookItems != null && outlookItems.Count > 0)
                 {
-                    int nPercentage = 100 / outlookItems.Count;
-                    int i = 0;
-
                     object outlookItem = outlookItems.GetFirst();
                     while (outlookItem != null)
                     {
-                        i++;
-
                         if (outlookItem is Outlook.TaskItem)
                         {
                             Outlook.TaskItem taskItem = outlookItem as Outlook.TaskItem;

@@ -325,8 +325,8 @@ namespace GalvaTia
         /// Sets the task syvato ID user property.
         /// </summary>
         /// <param name="taskItem">The task item.</param>
-        /// <param name="syvatoEventID">The syvato event ID.</param>
-        public static void SetTaskSyvatoIDUserProperty(Outlook.TaskItem taskItem, int syvatoEventID)
+        /// <param name="syvatoTaskID">The syvato task ID.</param>
+        public static void SetTaskSyvatoIDUserProperty(Outlook.TaskItem taskItem, int syvatoTaskID)
         {
             try
             {
@@ -337,7 +337,7 @@ namespace GalvaTia
                     objUserProperty = taskItem.UserProperties.Add("SyvatoItemId",
                         Outlook.OlUserPropertyType.olNumber, false, false);
                 }
-                objUserProperty.Value = syvatoEventID;
+                objUserProperty.Value = syvatoTaskID;
             }
             catch (Exception ex)
             {
@@ -442,9 +442,9 @@ namespace GalvaTia
         /// </summary>
         /// <param name="taskItem">The task item.</param>
         /// <param name="settings">The settings.</param>
-        /// <param name="syvatoEventID">The syvato event ID.</param>
+        /// <param name="syvatoTaskID">The syvato task ID.</param>
         public static void UpdateTaskAttachmentToSyvato(Outlook.TaskItem taskItem, ApplicationSettings settings,
-            int syvatoEventID)
+            int syvatoTaskID)
         {
             if (taskItem != null)
             {
@@ -455,7 +455,7 @@ namespace GalvaTia
                     {
                         List<Outlook.Attachment> outlookAttachments = Common.Common.GetAllAttachments(taskItem);
 
-                        DataSet outData = Common.Common.GetItemFilesList(syvatoEventID);
+                        DataSet outData = Common.Common.GetItemFilesList(syvatoTaskID);
                         if (outData != null && outData.Tables[0].Rows.Count > 0)
                         {
                             syvatoFiles = outData.Tables[0];
@@ -479,7 +479,7 @@ namespace GalvaTia
                                 // If not found, add to list of attachments for an item
                                 if (!isFound)
                                 {
-                                    Common.Common.SaveOutlookAttachmentToSyvato(syvatoEventID, attachedFile);
+                                    Common.Common.SaveOutlookAttachmentToSyvato(syvatoTaskID, attachedFile);
                                 }
                                 // Reset flag
                                 isFound = false;

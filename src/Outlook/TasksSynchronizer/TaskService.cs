@@ -37,12 +37,12 @@ namespace Syvato.Client.Outlook.TasksSynchronizer
             }
         }
 
-        public static void UpdateOutlookTaskToSyvato(string description, string title, DateTime startDate, DateTime endDate, int tastStatus, int taskPriority, int syvatoEventID)
+        public static void UpdateOutlookTaskToSyvato(string description, string title, DateTime startDate, DateTime endDate, int taskStatus, int taskPriority, int taskId)
         {
             try
             {
                 OutlookService.Reminder objService= Syvato.Client.Outlook.Common.Common.GetWebServiceProxyObject();
-                objService.UpdateOutlookTaskToSyvato(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password, description, title, CommonMethods.FixOutlookEmptyDate(startDate), CommonMethods.FixOutlookEmptyDate(endDate), tastStatus, taskPriority, syvatoEventID);
+                objService.UpdateOutlookTaskToSyvato(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password, description, title, CommonMethods.FixOutlookEmptyDate(startDate), CommonMethods.FixOutlookEmptyDate(endDate), taskStatus, taskPriority, taskId);
             }
             catch (Exception ex)
             {

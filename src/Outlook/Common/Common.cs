@@ -33,8 +33,7 @@ namespace Syvato.Client.Outlook.Common
             try
             {
                 Syvato.Client.Outlook.OutlookService.Reminder refWs = GetWebServiceProxyObject();
-                 byte[] fileArray = refWs.GetItemFile(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password, itemId, fileId, out fileName);
-                return fileArray;
+                return refWs.GetItemFile(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password, itemId, fileId, out fileName);
             }
             catch (Exception ex)
             {
@@ -48,10 +47,8 @@ namespace Syvato.Client.Outlook.Common
             try
             {
                 Syvato.Client.Outlook.OutlookService.Reminder refWs = GetWebServiceProxyObject();
-                System.Data.DataSet itemFiles
-                    = refWs.GetItemFilesByItemID(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password,
+                return refWs.GetItemFilesByItemID(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password,
                     itemId);
-                return itemFiles;
             }
             catch (Exception ex)
             {
@@ -146,13 +143,13 @@ namespace Syvato.Client.Outlook.Common
                     }
                     else if (outlookItem is AppointmentItem)
                     {
-                        AppointmentItem oAppintment = outlookItem as AppointmentItem;
-                        if (oAppintment != null)
+                        AppointmentItem oAppointment = outlookItem as AppointmentItem;
+                        if (oAppointment != null)
                         {
-                            oAppintment.Attachments.Add
+                            oAppointment.Attachments.Add
                                 (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
 
-                            oAppintment.Save();
+                            oAppointment.Save();
                         }
                     }
                     else if (outlookItem is global::Outlook.ContactItem)

@@ -20,9 +20,7 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
             try
             {
                 Syvato.Client.Outlook.OutlookService.Reminder refWs = Syvato.Client.Outlook.Common.Common.GetWebServiceProxyObject();
-                DataSet dataSet = refWs.GetSyvatoContactsAndAccounts(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password, lastSyncDate);
-
-                return dataSet;
+                return refWs.GetSyvatoContactsAndAccounts(GlobalVariables.Settings.Username, GlobalVariables.Settings.Password, lastSyncDate);
             }
             catch (Exception ex)
             {
@@ -75,15 +73,12 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
         {
             if (contacts != null)
             {
-                ApplicationSettings settings = GlobalVariables.Settings;
-
                 foreach (DataRow contact in contacts.Rows)
                 {
                     bool foundMatched = false;
 
-                    foreach (ContactItem oContactInstance in outlookContactsToSyncWithSyvato)
+                    foreach (ContactItem oContact in outlookContactsToSyncWithSyvato)
                     {
-                        ContactItem oContact = oContactInstance;
                         UserProperty syvatoContactId = oContact.UserProperties.Find("SyvatoContactId", true);
 
                         if (syvatoContactId != null)
@@ -136,9 +131,8 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
                 {
                     bool foundMatched = false;
 
-                    foreach (ContactItem oContactInstance in outlookContactsToSyncWithSyvato)
+                    foreach (ContactItem oContact in outlookContactsToSyncWithSyvato)
                     {
-                        ContactItem oContact = oContactInstance;
                         UserProperty syvatoClientId = oContact.UserProperties.Find("SyvatoClientId", true);
 
                         if (syvatoClientId != null)
@@ -189,36 +183,34 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
             try
             {
                 NameSpace outlookNs = OutlookApp.GetNamespace("MAPI");
-                MAPIFolder taskFolder = outlookNs.GetDefaultFolder
+                MAPIFolder contactsFolder = outlookNs.GetDefaultFolder
                     (OlDefaultFolders.olFolderContacts);
 
-                Items tasksItems = taskFolder.Items.Restrict
+                Items contactsItems = contactsFolder.Items.Restrict
                      ("[Sensitivity] = 0");
 
                 List<ContactItem> allSyncContacts = new List<ContactItem>();
 
                 // Enumerate the Contacts collection.
-                object apptItem = tasksItems.GetFirst();
+                object outlookItem = contactsItems.GetFirst();
 
-                while (apptItem != null)
+                while (outlookItem != null)
                 {
-                    ContactItem contactInstance = apptItem as ContactItem;
+                    ContactItem contactInstance = outlookItem as ContactItem;
                     if (contactInstance != null)
                     {
-                        ContactItem oTaskInstance = (ContactItem)contactInstance;
-
-                        UserProperty syncWithSyvato = oTaskInstance.UserProperties.Find("SyncWithSyvato", true);
+                        UserProperty syncWithSyvato = contactInstance.UserProperties.Find("SyncWithSyvato", true);
                         if (syncWithSyvato != null)
                         {
                             if (syncWithSyvato.Value.ToString().ToLower() == "true")
                             {
-                                allSyncContacts.Add(oTaskInstance);
+                                allSyncContacts.Add(contactInstance);
                             }
                         }
                     }
 
                     //Next Contact
-                    apptItem = tasksItems.GetNext();
+                    outlookItem = contactsItems.GetNext();
                 }
 
                 return allSyncContacts;
@@ -239,50 +231,48 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
             try
             {
                 NameSpace outlookNs = OutlookApp.GetNamespace("MAPI");
-                MAPIFolder taskFolder = outlookNs.GetDefaultFolder
+                MAPIFolder contactsFolder = outlookNs.GetDefaultFolder
                     (OlDefaultFolders.olFolderContacts);
 
-                Items tasksItems = taskFolder.Items.Restrict("[Sensitivity] = 0");   //Exclude Private Items
+                Items contactsItems = contactsFolder.Items.Restrict("[Sensitivity] = 0");   //Exclude Private Items
 
-                List<ContactItem> newTasks = new List<ContactItem>();
+                List<ContactItem> newContacts = new List<ContactItem>();
 
                 // Enumerate the Contacts collection.
-                object apptItem = tasksItems.GetFirst();
+                object outlookItem = contactsItems.GetFirst();
 
-                while (apptItem != null)
+                while (outlookItem != null)
                 {
-                    ContactItem contactInstance = apptItem as ContactItem;
+                    ContactItem contactInstance = outlookItem as ContactItem;
                     if (contactInstance != null)
                     {
-                        ContactItem oContactInstance = (ContactItem)contactInstance;
-
-                        UserProperty syncWithSyvato = oContactInstance.UserProperties.Find("SyncWithSyvato", true);
-                        UserProperty syvatoClientId = oContactInstance.UserProperties.Find("SyvatoClientId", true);
-                        UserProperty syvatoContactId = oContactInstance.UserProperties.Find("SyvatoContactId", true);
+                        UserProperty syncWithSyvato = contactInstance.UserProperties.Find("SyncWithSyvato", true);
+                        UserProperty syvatoClientId = contactInstance.UserProperties.Find("SyvatoClientId", true);
+                        UserProperty syvatoContactId = contactInstance.UserProperties.Find("SyvatoContactId", true);
 
                         //Previously marked as sync with syvato through new outlook
                         if (syncWithSyvato != null && syvatoClientId == null && syvatoContactId == null)
                         {
                             if (syncWithSyvato.Value.ToString().ToLower() == "true")
                             {
-                                newTasks.Add(oContactInstance);
+                                newContacts.Add(contactInstance);
                             }
                         }
                             //Not Previously marked as sync with syvato and created first time through outlook
                         else if (syncWithSyvato == null && syvatoClientId == null &&
-                              syvatoContactId == null && oContactInstance.CreationTime > GlobalVariables.Settings.OutlookLastContactSync)
+                              syvatoContactId == null && contactInstance.CreationTime > GlobalVariables.Settings.OutlookLastContactSync)
                         {
-                            newTasks.Add(oContactInstance);
-                            GalvaTia.Contact.SetSyncUserProperty(oContactInstance, true);
-                            oContactInstance.Save();
+                            newContacts.Add(contactInstance);
+                            GalvaTia.Contact.SetSyncUserProperty(contactInstance, true);
+                            contactInstance.Save();
                         }
                     }
 
                     //Next Contact
-                    apptItem = tasksItems.GetNext();
+                    outlookItem = contactsItems.GetNext();
                 }
 
-                return newTasks;
+                return newContacts;
             }
             catch (Exception ex)
             {
@@ -455,8 +445,6 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
         {
             try
             {
-                ApplicationSettings settings = GlobalVariables.Settings;
-
                 DataSet syvatoFiles = Syvato.Client.Outlook.Common.Common.GetItemFilesList(syvatoItemId);
 
                 if (syvatoFiles != null)
@@ -644,12 +632,12 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
             return directory + Path.DirectorySeparatorChar + name;
         }
 
-        public static void UpdateContactAttachmentToSyvato(ContactItem oContact, int syvatoEventID)
+        public static void UpdateContactAttachmentToSyvato(ContactItem oContact, int syvatoItemId)
         {
             ArrayList oAttachments = GetAllAttachmentsOutlookContact(oContact);
             DataTable syvatoFilesTable = new DataTable();
 
-            DataSet syvatoFiles = Syvato.Client.Outlook.Common.Common.GetItemFilesList(syvatoEventID);
+            DataSet syvatoFiles = Syvato.Client.Outlook.Common.Common.GetItemFilesList(syvatoItemId);
 
             if (syvatoFiles != null && syvatoFiles.Tables.Count > 0)
             {
@@ -673,7 +661,7 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
 
                     if (!foundMatched)
                     {
-                        Syvato.Client.Outlook.Common.Common.SaveOutlookAttachmentToSyvato(syvatoEventID, attachment);
+                        Syvato.Client.Outlook.Common.Common.SaveOutlookAttachmentToSyvato(syvatoItemId, attachment);
                     }
 
                     foundMatched = false;

@@ -351,10 +351,10 @@ namespace Syvato.Client.Outlook.Utilities
             _Application outlookApp = Explorer.Application;
             MAPIFolder currentFolder = Explorer.CurrentFolder;
             NameSpace nameSpace = outlookApp.GetNamespace("MAPI");
-            MAPIFolder inbox = (MAPIFolder)nameSpace.GetDefaultFolder(OlDefaultFolders.olFolderOutbox);
+            MAPIFolder outbox = nameSpace.GetDefaultFolder(OlDefaultFolders.olFolderOutbox);
             try
             {
-                SetExplorerFolder(Explorer, inbox);
+                SetExplorerFolder(Explorer, outbox);
                 System.Windows.Forms.Application.DoEvents();
                 SetExplorerFolder(Explorer, currentFolder);
             }
@@ -370,10 +370,10 @@ namespace Syvato.Client.Outlook.Utilities
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(currentFolder);
                     currentFolder = null;
                 }
-                if (inbox != null)
+                if (outbox != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(inbox);
-                    inbox = null;
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(outbox);
+                    outbox = null;
                 }
                 if (outlookApp != null)
                 {
@@ -420,20 +420,20 @@ namespace Syvato.Client.Outlook.Utilities
         /// <returns>Encrypted text</returns>
         static string Encrypt(string strText, string strEncrKey)
         {
-            byte[] IV = new byte[0];
+            byte[] key = new byte[0];
 
-            byte[] byKey = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+            byte[] IV = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
             try
             {
 
-                IV = System.Text.Encoding.UTF8.GetBytes(strEncrKey.Substring(0, 8));
+                key = System.Text.Encoding.UTF8.GetBytes(strEncrKey.Substring(0, 8));
 
                 DESCryptoServiceProvider objDESCrypto = new DESCryptoServiceProvider();
                 byte[] byteText = System.Text.Encoding.UTF8.GetBytes(strText);
 
                 MemoryStream objMemoryStream = new MemoryStream();
-                CryptoStream objCryptoStream = new CryptoStream(objMemoryStream, objDESCrypto.CreateEncryptor(IV, byKey), CryptoStreamMode.Write);
+                CryptoStream objCryptoStream = new CryptoStream(objMemoryStream, objDESCrypto.CreateEncryptor(key, IV), CryptoStreamMode.Write);
 
                 objCryptoStream.Write(byteText, 0, byteText.Length);
                 objCryptoStream.FlushFinalBlock();
@@ -454,20 +454,20 @@ namespace Syvato.Client.Outlook.Utilities
         /// <returns>Decrypted text</returns>
         static string Decrypt(string strText, string sDecrKey)
         {
-            byte[] IV = new byte[0];
+            byte[] key = new byte[0];
 
-            byte[] byKey = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+            byte[] IV = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
             byte[] inputByteArray = new byte[strText.Length + 1];
 
 
             try
             {
-                IV = System.Text.Encoding.UTF8.GetBytes(sDecrKey.Substring(0, 8));
+                key = System.Text.Encoding.UTF8.GetBytes(sDecrKey.Substring(0, 8));
                 DESCryptoServiceProvider des = new DESCryptoServiceProvider();
                 inputByteArray = Convert.FromBase64String(strText);
 
                 MemoryStream ms = new MemoryStream();
-                CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(IV, byKey), CryptoStreamMode.Write);
+                CryptoStream cs = new CryptoStream(ms, des.CreateDecryptor(key, IV), CryptoStreamMode.Write);
 
                 cs.Write(inputByteArray, 0, inputByteArray.Length);
                 cs.FlushFinalBlock();

@@ -36,7 +36,7 @@ namespace Syvato.Client.Outlook.Controls
             this.linkAll.Name = "linkAll";
             this.linkAll.Size = new System.Drawing.Size(0, 17);
             this.linkAll.TabIndex = 0;
-            this.linkAll.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.linkAll.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.link_LinkClicked);
             // 
             // linkApproval
             // 
@@ -48,7 +48,7 @@ namespace Syvato.Client.Outlook.Controls
             this.linkApproval.Name = "linkApproval";
             this.linkApproval.Size = new System.Drawing.Size(0, 17);
             this.linkApproval.TabIndex = 0;
-            this.linkApproval.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.linkApproval.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.link_LinkClicked);
             // 
             // linkExecution
             // 
@@ -60,7 +60,7 @@ namespace Syvato.Client.Outlook.Controls
             this.linkExecution.Name = "linkExecution";
             this.linkExecution.Size = new System.Drawing.Size(0, 17);
             this.linkExecution.TabIndex = 0;
-            this.linkExecution.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.linkExecution.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.link_LinkClicked);
             // 
             // linkNotice
             // 
@@ -72,7 +72,7 @@ namespace Syvato.Client.Outlook.Controls
             this.linkNotice.Name = "linkNotice";
             this.linkNotice.Size = new System.Drawing.Size(0, 17);
             this.linkNotice.TabIndex = 0;
-            this.linkNotice.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.linkNotice.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.link_LinkClicked);
             // 
             // autoUpdateTimer
             // 
@@ -89,7 +89,7 @@ namespace Syvato.Client.Outlook.Controls
             this.linkSigning.Name = "linkSigning";
             this.linkSigning.Size = new System.Drawing.Size(0, 17);
             this.linkSigning.TabIndex = 1;
-            this.linkSigning.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel1_LinkClicked);
+            this.linkSigning.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.link_LinkClicked);
             // 
             // Delegates
             // 

@@ -26,29 +26,29 @@ namespace Syvato.Client.Outlook.Controls
             InitializeComponent();
         }
 
-        private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        private void link_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            OutlookConnector cClass = OutlookConnector.GetInstance();
-            ADXOlFormsCollectionItem item = cClass.FormCollectionItem;
-            var activeItem = item.GetCurrentForm();
+            OutlookConnector connector = OutlookConnector.GetInstance();
+            ADXOlFormsCollectionItem item = connector.FormCollectionItem;
+            TasksForm activeItem = (TasksForm)item.GetCurrentForm();
 
             if (activeItem != null)
             {
-                ((TasksForm)activeItem).SetType = (((LinkLabel)sender).Text);
-                ((TasksForm)activeItem).LinkType = (((LinkLabel)sender).Name);
-                DisplayDelegate(sender, ((TasksForm)activeItem), cClass);
-                ((TasksForm)activeItem).DelegateObject = this;
+                activeItem.SetType = ((LinkLabel)sender).Text;
+                activeItem.LinkType = ((LinkLabel)sender).Name;
+                DisplayDelegate(sender, activeItem, connector);
+                activeItem.DelegateObject = this;
             }
             else
             {
-                TasksForm.Type = (((LinkLabel)sender).Text);
-                TasksForm.LinksType = (((LinkLabel)sender).Name);
-                DisplayDelegate(sender, (TasksForm)activeItem, cClass);
+                TasksForm.Type = ((LinkLabel)sender).Text;
+                TasksForm.LinksType = ((LinkLabel)sender).Name;
+                DisplayDelegate(sender, activeItem, connector);
             }
-            Util.SetExplorerLayout(cClass.FormCollectionItem, "BottomSubpane", cClass.OutlookApplication);
+            Util.SetExplorerLayout(connector.FormCollectionItem, "BottomSubpane", connector.OutlookApplication);
         }
 
-        private void DisplayDelegate(object sender, TasksForm item, OutlookConnector cClass)
+        private void DisplayDelegate(object sender, TasksForm item, OutlookConnector connector)
         {
             try
             {
@@ -80,8 +80,8 @@ namespace Syvato.Client.Outlook.Controls
                 }
                 else
                 {
-                    cClass.Delegates = dataView;
-                    cClass.DelegateWindow = this;
+                    connector.Delegates = dataView;
+                    connector.DelegateWindow = this;
                 }
             }
             catch (Exception caught)
@@ -199,10 +199,10 @@ namespace Syvato.Client.Outlook.Controls
             }
         }
 
-        public void ReloadGrid(string taskType, Object from)
+        public void ReloadGrid(string taskType, Object form)
         {
             DisplayDelegates();
-            RebindTaskGrid(taskType, from);
+            RebindTaskGrid(taskType, form);
         }
 
         private void RebindTaskGrid(string taskType, object form)

@@ -12,7 +12,7 @@ namespace Syvato.Client.Outlook.Forms
     public class NavigationForm : AddinExpress.OL.ADXOlForm
     {
         private NavigateBar outlookNavigatePane;
-        private NavigateBarButton nvbMail;
+        private NavigateBarButton nvbDelegates;
         private System.ComponentModel.IContainer components = null;
         private MTSplitter splitterNavigateMenu  = null;
         private System.Windows.Forms.ToolStrip toolStrip = null;
@@ -62,7 +62,7 @@ namespace Syvato.Client.Outlook.Forms
         }
         #endregion
 
-        private void nvbMail_OnNavigateBarButtonSelected(NavigateBarButtonEventArgs e)
+        private void nvbDelegates_OnNavigateBarButtonSelected(NavigateBarButtonEventArgs e)
         {
             this.Text = "Mail button pressed";
         }
@@ -108,19 +108,19 @@ namespace Syvato.Client.Outlook.Forms
             this.outlookNavigatePane.Width = 200;
             this.outlookNavigatePane.AlwaysUseSystemColors = true;
 
-            this.nvbMail = new NavigateBarButton();
+            this.nvbDelegates = new NavigateBarButton();
 
-            this.nvbMail.RelatedControl = new Syvato.Client.Outlook.Controls.Delegates();
-            this.nvbMail.Caption = GlobalVariables.TranslationBuffer.GetString("delegates");
+            this.nvbDelegates.RelatedControl = new Syvato.Client.Outlook.Controls.Delegates();
+            this.nvbDelegates.Caption = GlobalVariables.TranslationBuffer.GetString("delegates");
 
-            this.nvbMail.IsShowCaptionDescription = false;
-            this.nvbMail.Image = (System.Drawing.Image)(Syvato.Client.Outlook.Properties.Resources.Tasks24);
-            this.nvbMail.Enabled = true;
-            this.nvbMail.Key = "Syvato";
-            this.nvbMail.IsShowCaptionImage = true;
-            this.nvbMail.OnNavigateBarButtonSelected += new NavigateBarButton.OnNavigateBarButtonSelectedEventHandler(nvbMail_OnNavigateBarButtonSelected);
+            this.nvbDelegates.IsShowCaptionDescription = false;
+            this.nvbDelegates.Image = Syvato.Client.Outlook.Properties.Resources.Tasks24;
+            this.nvbDelegates.Enabled = true;
+            this.nvbDelegates.Key = "Syvato";
+            this.nvbDelegates.IsShowCaptionImage = true;
+            this.nvbDelegates.OnNavigateBarButtonSelected += new NavigateBarButton.OnNavigateBarButtonSelectedEventHandler(nvbDelegates_OnNavigateBarButtonSelected);
 
-            this.outlookNavigatePane.NavigateBarButtons.AddRange(new NavigateBarButton[] { this.nvbMail });
+            this.outlookNavigatePane.NavigateBarButtons.AddRange(new NavigateBarButton[] { this.nvbDelegates });
 
 
             this.Controls.AddRange(new System.Windows.Forms.Control[] { 

@@ -219,7 +219,7 @@ namespace Syvato.Client.Outlook.Forms
             this.grdViewDelegate.RowHeadersVisible = false;
             this.grdViewDelegate.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.grdViewDelegate.Sorted += new System.EventHandler(grdViewDelegate_Sorted);
-            this.grdViewDelegate.CellClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.grdViwDelegate_CellClick);
+            this.grdViewDelegate.CellClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.grdViewDelegate_CellClick);
             this.grdViewDelegate.CellContentClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.grdViewDelegate_CellContentClick);            
             // 
             // Number
@@ -330,7 +330,7 @@ namespace Syvato.Client.Outlook.Forms
         /// </summary>
         /// <param name="sender">Sender:MarkTaskAsDone</param>
         /// <param name="e">Event:Click</param>
-        private void grdViwDelegate_CellClick(object sender, DataGridViewCellEventArgs e)
+        private void grdViewDelegate_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             try
             {
@@ -397,16 +397,16 @@ namespace Syvato.Client.Outlook.Forms
                 int taskID = CommonMethods.ToIntSafe(grdViewDelegate["Task_ID", e.RowIndex].Value.ToString(),0);
                 int itemID = CommonMethods.ToIntSafe(grdViewDelegate.Rows[e.RowIndex].Cells["item_id"].Value,0);
                 int moduleID = CommonMethods.ToIntSafe(grdViewDelegate.Rows[e.RowIndex].Cells["modules_id"].Value, 0);
-                bool isSucess = false;
+                bool isSuccess = false;
 
                 if (purpose == 590)
                 {
                     /* 
                      * Approval time
                      */
-                    int workflowID = CommonMethods.ToIntSafe(grdViewDelegate.Rows[e.RowIndex].Cells["process_task_id"].Value, 0);
-                    TaskApprovalForm tf = new TaskApprovalForm(workflowID);
-                    if(tf.ShowDialog() == DialogResult.OK)
+                    int processTaskId = CommonMethods.ToIntSafe(grdViewDelegate.Rows[e.RowIndex].Cells["process_task_id"].Value, 0);
+                    TaskApprovalForm approvalForm = new TaskApprovalForm(processTaskId);
+                    if(approvalForm.ShowDialog() == DialogResult.OK)
                     {
                         if (linkType != null)
                             DelegateObject.ReloadGrid(linkType, this);
@@ -420,10 +420,10 @@ namespace Syvato.Client.Outlook.Forms
                 }
                 else
                 {
-                    isSucess = TaskService.MarkTaskAsDone(taskID);
+                    isSuccess = TaskService.MarkTaskAsDone(taskID);
                 }
 
-                if(isSucess)
+                if(isSuccess)
                 {
                     if (linkType != null)
                         DelegateObject.ReloadGrid(linkType,this);
@@ -486,17 +486,17 @@ namespace Syvato.Client.Outlook.Forms
             }
         }
 
-        private void LookTaskInSyvato(int currentRow)
+        private void LookTaskInSyvato(int currentRowIndex)
         {
             try
             {
-                string path = ItemUrlFromDR(grdViewDelegate.Rows[currentRow]);
+                string path = ItemUrlFromDR(grdViewDelegate.Rows[currentRowIndex]);
                 if (!String.IsNullOrEmpty(path))
                 {
-                    Process firefox = new Process();
-                    firefox.StartInfo.FileName = path;
-                    firefox.StartInfo.UseShellExecute = true;
-                    firefox.Start();
+                    Process browser = new Process();
+                    browser.StartInfo.FileName = path;
+                    browser.StartInfo.UseShellExecute = true;
+                    browser.Start();
                 }
             }
             catch (Exception ex)
@@ -716,49 +716,49 @@ namespace Syvato.Client.Outlook.Forms
         /// <summary>
         /// This method styles the grid and hides the un-necesary columns.
         /// </summary>
-        /// <param name="grdViwDelegate">Grid details</param>
-        private void StyleProductGrid(DataGridView grdViwDelegate)
+        /// <param name="grid">Grid details</param>
+        private void StyleProductGrid(DataGridView grid)
         {
             try
             {  
-                grdViwDelegate.Columns["Number"].Visible = true;
-                grdViwDelegate.Columns["Number"].ReadOnly = true;               
+                grid.Columns["Number"].Visible = true;
+                grid.Columns["Number"].ReadOnly = true;               
 
-                grdViwDelegate.Columns["Importance"].Visible = true;
-                grdViwDelegate.Columns["Importance"].ReadOnly = true;               
+                grid.Columns["Importance"].Visible = true;
+                grid.Columns["Importance"].ReadOnly = true;               
 
-                grdViwDelegate.Columns["Work"].Visible = true;
-                grdViwDelegate.Columns["Work"].ReadOnly = true;              
+                grid.Columns["Work"].Visible = true;
+                grid.Columns["Work"].ReadOnly = true;              
 
-                grdViwDelegate.Columns["Object"].Visible = true;
-                grdViwDelegate.Columns["Object"].ReadOnly = true;                
+                grid.Columns["Object"].Visible = true;
+                grid.Columns["Object"].ReadOnly = true;                
 
-                grdViwDelegate.Columns["From"].Visible = true;
-                grdViwDelegate.Columns["From"].ReadOnly = true;               
+                grid.Columns["From"].Visible = true;
+                grid.Columns["From"].ReadOnly = true;               
 
-                grdViwDelegate.Columns["Date"].Visible = true;
-                grdViwDelegate.Columns["Date"].ReadOnly = true;                
+                grid.Columns["Date"].Visible = true;
+                grid.Columns["Date"].ReadOnly = true;                
 
-                grdViwDelegate.Columns["Deadline"].Visible = true;
-                grdViwDelegate.Columns["Deadline"].ReadOnly = true;               
+                grid.Columns["Deadline"].Visible = true;
+                grid.Columns["Deadline"].ReadOnly = true;               
 
-                grdViwDelegate.Columns["Approval"].Visible = true;
-                grdViwDelegate.Columns["Approval"].ReadOnly = true;                
+                grid.Columns["Approval"].Visible = true;
+                grid.Columns["Approval"].ReadOnly = true;                
 
-                grdViwDelegate.Columns["Approval"].DisplayIndex = grdViwDelegate.Columns.Count - 1;
+                grid.Columns["Approval"].DisplayIndex = grid.Columns.Count - 1;
 
-                grdViwDelegate.Columns["HlFile"].Visible = true;
-                grdViwDelegate.Columns["HlFile"].ReadOnly = true;              
+                grid.Columns["HlFile"].Visible = true;
+                grid.Columns["HlFile"].ReadOnly = true;              
 
-                grdViwDelegate.Columns["Number"].DisplayIndex = 0;
-                grdViwDelegate.Columns["Importance"].DisplayIndex = 1;
-                grdViwDelegate.Columns["Importance"].DisplayIndex = 2;
-                grdViwDelegate.Columns["Work"].DisplayIndex = 3;
-                grdViwDelegate.Columns["Object"].DisplayIndex = 4;
-                grdViwDelegate.Columns["From"].DisplayIndex = 5;
-                grdViwDelegate.Columns["Date"].DisplayIndex = 6;
-                grdViwDelegate.Columns["Deadline"].DisplayIndex = 7;
-                grdViwDelegate.Columns["Approval"].DisplayIndex = 8;
+                grid.Columns["Number"].DisplayIndex = 0;
+                grid.Columns["Importance"].DisplayIndex = 1;
+                grid.Columns["Importance"].DisplayIndex = 2;
+                grid.Columns["Work"].DisplayIndex = 3;
+                grid.Columns["Object"].DisplayIndex = 4;
+                grid.Columns["From"].DisplayIndex = 5;
+                grid.Columns["Date"].DisplayIndex = 6;
+                grid.Columns["Deadline"].DisplayIndex = 7;
+                grid.Columns["Approval"].DisplayIndex = 8;
             }
             catch (Exception ex)
             {
@@ -771,14 +771,14 @@ namespace Syvato.Client.Outlook.Forms
         /// This function hides all the columns in the grid.
         /// Later it will be customized to show only the necessary columns.
         /// </summary>
-        /// <param name="grdViwDelegate">The grid object to perform the action</param>
-        private void HideColums(DataGridView grdViwDelegate)
+        /// <param name="grid">The grid object to perform the action</param>
+        private void HideColums(DataGridView grid)
         {
             try
             {
-                for (int ColIndex = 0; ColIndex < grdViwDelegate.Columns.Count; ColIndex++)
+                for (int ColIndex = 0; ColIndex < grid.Columns.Count; ColIndex++)
                 {
-                    grdViwDelegate.Columns[ColIndex].Visible = false;
+                    grid.Columns[ColIndex].Visible = false;
                 }
             }
             catch (Exception ex)
@@ -788,17 +788,17 @@ namespace Syvato.Client.Outlook.Forms
             }
         }
 
-        private static void BindColumnsInGrid(DataGridView grdViwDelegate)
+        private static void BindColumnsInGrid(DataGridView grid)
         {
             try
             {
-                grdViwDelegate.Columns["Number"].DataPropertyName = "fullcounter";
-                grdViwDelegate.Columns["Work"].DataPropertyName = "Title";
-                grdViwDelegate.Columns["Object"].DataPropertyName = "Object";
-                grdViwDelegate.Columns["From"].DataPropertyName = "Creator";
-                grdViwDelegate.Columns["Date"].DataPropertyName = "create_time";
-                grdViwDelegate.Columns["Deadline"].DataPropertyName = "End_Date";
-                grdViwDelegate.Columns["Approval"].DataPropertyName = "ButtonText"; 
+                grid.Columns["Number"].DataPropertyName = "fullcounter";
+                grid.Columns["Work"].DataPropertyName = "Title";
+                grid.Columns["Object"].DataPropertyName = "Object";
+                grid.Columns["From"].DataPropertyName = "Creator";
+                grid.Columns["Date"].DataPropertyName = "create_time";
+                grid.Columns["Deadline"].DataPropertyName = "End_Date";
+                grid.Columns["Approval"].DataPropertyName = "ButtonText"; 
             }
             catch (Exception ex)
             {

@@ -1373,7 +1373,6 @@ namespace GalvaTia
 
                             if (selection != null && selection.Count == 1)
                             {
-                                Outlook.MailItem oMailItem = selection.Item(1) as Outlook.MailItem;
                                 CommandBarsObj = Explr.CommandBars;
 
                                 Office.CommandBar cmdBarContext = FindCommandBarObj("Context Menu") as Office.CommandBar;
@@ -1490,13 +1489,11 @@ namespace GalvaTia
 
         private void adxOutlookEvents_ExplorerClose(object sender, object explorer)
         {
-            int explorerCount = 0;
             Outlook._Explorers explorersObj = null;
 
             try
             {
                 explorersObj = OutlookApp.Explorers;
-                explorerCount = explorersObj.Count;
             }
             catch
             { }

@@ -1153,7 +1153,7 @@ namespace GalvaTia
                     for (int i = 1; i <= selection.Count; i++)
                     {
                         Outlook.MailItem mailItem = selection.Item(i) as Outlook.MailItem;
-                        bool processEmail = true;
+                        bool processEmail = mailItem != null;
 
                         if (IsEmailregistered(mailItem))
                         {

@@ -57,13 +57,19 @@ namespace Syvato.Client.Outlook
             }
             catch (Exception ex)
             {
-                using (System.Diagnostics.Process proc = new System.Diagnostics.Process())
+                try
                 {
-                    proc.EnableRaisingEvents = false;
-                    proc.StartInfo.FileName = url;
-                    proc.Start();
+                    using (System.Diagnostics.Process proc = new System.Diagnostics.Process())
+                    {
+                        proc.EnableRaisingEvents = false;
+                        proc.StartInfo.FileName = url;
+                        proc.Start();
+                    }
                 }
-                throw new Exceptions.SyvatoException("OpenSyvato Exception", ex);
+                catch
+                {
+                    throw new Exceptions.SyvatoException("OpenSyvato Exception", ex);
+                }
             }
         }
 

@@ -130,55 +130,60 @@ namespace Syvato.Client.Outlook.Common
 
                     Util.WriteByteArrayToTempFile(file, filePath);
                     
-                    if (outlookItem is TaskItem)
+                    try
                     {
-                        TaskItem oTask = outlookItem as TaskItem;
-                        if (oTask != null)
+                        if (outlookItem is TaskItem)
                         {
-                            oTask.Attachments.Add
-                                (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
+                            TaskItem oTask = outlookItem as TaskItem;
+                            if (oTask != null)
+                            {
+                                oTask.Attachments.Add
+                                    (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
 
-                            oTask.Save();
+                                oTask.Save();
+                            }
+                        }
+                        else if (outlookItem is AppointmentItem)
+                        {
+                            AppointmentItem oAppointment = outlookItem as AppointmentItem;
+                            if (oAppointment != null)
+                            {
+                                oAppointment.Attachments.Add
+                                    (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
+
+                                oAppointment.Save();
+                            }
+                        }
+                        else if (outlookItem is global::Outlook.ContactItem)
+                        {
+                            global::Outlook.ContactItem oContact = outlookItem as global::Outlook.ContactItem;
+                            if (oContact != null)
+                            {
+                                oContact.Attachments.Add
+                                    (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
+
+                                oContact.Save();
+                            }
+                        }
+                        else if (outlookItem is MailItem)
+                        {
+                            MailItem oMail = outlookItem as MailItem;
+                            if (oMail != null)
+                            {
+                                oMail.Attachments.Add
+                                    (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
+
+                                oMail.Save();
+                            }
                         }
                     }
-                    else if (outlookItem is AppointmentItem)
+                    finally
                     {
-                        AppointmentItem oAppointment = outlookItem as AppointmentItem;
-                        if (oAppointment != null)
+                        //Delete a temporary Attachment file
+                        if (System.IO.File.Exists(filePath))
                         {
-                            oAppointment.Attachments.Add
-                                (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
-
-                            oAppointment.Save();
+                            System.IO.File.Delete(filePath);
                         }
-                    }
-                    else if (outlookItem is global::Outlook.ContactItem)
-                    {
-                        global::Outlook.ContactItem oContact = outlookItem as global::Outlook.ContactItem;
-                        if (oContact != null)
-                        {
-                            oContact.Attachments.Add
-                                (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
-
-                            oContact.Save();
-                        }
-                    }
-                    else if (outlookItem is MailItem)
-                    {
-                        MailItem oMail = outlookItem as MailItem;
-                        if (oMail != null)
-                        {
-                            oMail.Attachments.Add
-                                (filePath, OlAttachmentType.olByValue, attachmentCount, fileName);
-
-                            oMail.Save();
-                        }
-                    }
-                   
-                    //Delete a temporary Attachment file
-                    if (System.IO.File.Exists(filePath))
-                    {
-                        System.IO.File.Delete(filePath);
                     }
                 }
             }
@@ -198,11 +203,11 @@ namespace Syvato.Client.Outlook.Common
                 Directory.CreateDirectory(attachmentFolder);
             }
 
-            string attachmentFullPath = GetTempFilePath(attachmentFolder, attachment.FileName);
-            attachment.SaveAsFile(attachmentFullPath);
-
             try
             {
+                string attachmentFullPath = GetTempFilePath(attachmentFolder, attachment.FileName);
+                attachment.SaveAsFile(attachmentFullPath);
+
                 byte[] file = Util.ReadFile(attachmentFullPath);
                 string attachmentContentType = Util.GetContentType(attachmentFullPath);
 

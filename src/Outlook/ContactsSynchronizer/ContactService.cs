@@ -346,9 +346,9 @@ namespace Syvato.Client.Outlook.ContactsSynchronizer
                         oContact.MiddleName = string.Empty;
                         oContact.LastName = fullName;
                     }
-                }
 
-                oContact.FullName = fullName;
+                    oContact.FullName = fullName;
+                }
 
                 SetContactData(ref oContact, syvatoClient);
 

@@ -98,7 +98,7 @@ namespace Syvato.Client.Outlook.Forms
         {
 
 
-            this.outlookNavigatePane = new NavigateBar(System.Environment.CurrentDirectory + "\\NavigateBarSettings.xml");
+            this.outlookNavigatePane = new NavigateBar(System.IO.Path.GetDirectoryName(typeof(NavigationForm).Assembly.Location) + "\\NavigateBarSettings.xml");
             this.outlookNavigatePane.Dock = DockStyle.Left;
             this.outlookNavigatePane.IsCollapsible = false;
             this.outlookNavigatePane.OnNavigateBarButtonSelected += new NavigateBar.OnNavigateBarButtonEventHandler(outlookNavigatePane_OnNavigateBarButtonSelected);

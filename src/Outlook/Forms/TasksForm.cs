@@ -405,13 +405,15 @@ namespace Syvato.Client.Outlook.Forms
                      * Approval time
                      */
                     int processTaskId = CommonMethods.ToIntSafe(grdViewDelegate.Rows[e.RowIndex].Cells["process_task_id"].Value, 0);
-                    TaskApprovalForm approvalForm = new TaskApprovalForm(processTaskId);
-                    if(approvalForm.ShowDialog() == DialogResult.OK)
+                    using (TaskApprovalForm approvalForm = new TaskApprovalForm(processTaskId))
                     {
-                        if (linkType != null)
-                            DelegateObject.ReloadGrid(linkType, this);
-                        else
-                            DelegateObject.ReloadGrid(LinksType, this);
+                        if(approvalForm.ShowDialog() == DialogResult.OK)
+                        {
+                            if (linkType != null)
+                                DelegateObject.ReloadGrid(linkType, this);
+                            else
+                                DelegateObject.ReloadGrid(LinksType, this);
+                        }
                     }
                 }
                 else if (purpose == 135)
@@ -752,7 +754,7 @@ namespace Syvato.Client.Outlook.Forms
 
                 grid.Columns["Number"].DisplayIndex = 0;
                 grid.Columns["Importance"].DisplayIndex = 1;
-                grid.Columns["Importance"].DisplayIndex = 2;
+                grid.Columns["HlFile"].DisplayIndex = 2;
                 grid.Columns["Work"].DisplayIndex = 3;
                 grid.Columns["Object"].DisplayIndex = 4;
                 grid.Columns["From"].DisplayIndex = 5;

@@ -105,19 +105,21 @@ namespace Syvato.Client.Outlook.Utilities
                 RegistryKey rClasesRoot = Registry.ClassesRoot;
                 var fileInfo = new FileInfo(filepath);
                 var fileType = fileInfo.Extension.ToLower();
-                RegistryKey subkey = rClasesRoot.OpenSubKey(@"MIME\Database\Content Type");
-
-
-                foreach (var isubkey in subkey.GetSubKeyNames())
+                using (RegistryKey subkey = rClasesRoot.OpenSubKey(@"MIME\Database\Content Type"))
                 {
-                    RegistryKey mimekey = rClasesRoot.OpenSubKey(@"MIME\Database\Content Type\" + isubkey);
-                    if (mimekey != null)
+                    foreach (var isubkey in subkey.GetSubKeyNames())
                     {
-                        object mimeValue = mimekey.GetValue("Extension");
-                        if (mimeValue != null)
+                        using (RegistryKey mimekey = rClasesRoot.OpenSubKey(@"MIME\Database\Content Type\" + isubkey))
                         {
-                            if (mimeValue.ToString().ToLower() == fileType)
-                                return isubkey;
+                            if (mimekey != null)
+                            {
+                                object mimeValue = mimekey.GetValue("Extension");
+                                if (mimeValue != null)
+                                {
+                                    if (mimeValue.ToString().ToLower() == fileType)
+                                        return isubkey;
+                                }
+                            }
                         }
                     }
                 }
@@ -135,11 +137,13 @@ namespace Syvato.Client.Outlook.Utilities
         {
             try
             {
-                FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                byte[] buffer = new byte[fs.Length];
-                fs.Read(buffer, 0, Convert.ToInt32(fs.Length));
-                fs.Close();
-                return buffer;
+                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                {
+                    byte[] buffer = new byte[fs.Length];
+                    fs.Read(buffer, 0, Convert.ToInt32(fs.Length));
+                    fs.Close();
+                    return buffer;
+                }
 
             }
             catch (Exception ex)

@@ -141,7 +141,6 @@ namespace Syvato.Client.Outlook.Utilities
                 {
                     byte[] buffer = new byte[fs.Length];
                     fs.Read(buffer, 0, Convert.ToInt32(fs.Length));
-                    fs.Close();
                     return buffer;
                 }
 
